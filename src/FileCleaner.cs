@@ -203,6 +203,10 @@ class CHtml {
 		WriteItem("</tr>\n");
 	}
 
+	public void TableRowBegin(bool hdr) {
+		TableRowBegin(hdr,"");
+	}
+
 	public void TableRowBegin(bool hdr, string attr) {
 		string tb;
 		string pars = "";

@@ -1,5 +1,3 @@
-namespace FileDupeLess
-{
     /// <summary>
     /// Duplicate-comparison modes; numeric values are explicit, so keep them stable.
     /// </summary>
@@ -12,4 +10,3 @@ namespace FileDupeLess
         SM_CRC32 = 1,
         SM_SIZE_CRC = 2,
     }
-}
