@@ -349,7 +349,7 @@ class MainForm : Form
 	
 	private void LoadConfig()
 	{
-		if( Globals.IsConfigExist())
+		if( Globals.IsConfigExist() || Globals.InitialProject.Length > 0)
 		{
 			// A project named on the command line takes priority over loading the most recent
 			// project.
