@@ -90,6 +90,7 @@ internal class FindDupeLess
 		
 		// подготовился
 		int i;
+		masks = skip = null;
 		if (pdp.maskIncluded.Length > 0)
 		{
 			masks = pdp.maskIncluded.Split(new char[]{','});
@@ -170,9 +171,9 @@ internal class FindDupeLess
 		   dirFile.size = fi.Length;
 		   dirFile.FileName = Path.GetFileName(f);
 		   dirFile.Folder = Path.GetDirectoryName(f);
-		   // The checksum is read here only in SM_CRC32 mode; in other modes crc32 keeps its
+		   // The checksum is read in the modes that compare it; in SM_DEFAULT crc32 keeps its
 		   // default value.
-		   if (pdp.mode == FDL_SEARCH_MODE.SM_CRC32)
+		   if (pdp.mode == FDL_SEARCH_MODE.SM_CRC32 || pdp.mode == FDL_SEARCH_MODE.SM_SIZE_CRC)
 		   		dirFile.crc32 = FileCRC32(dirFile.FileWithPath());
 		   if (Path.HasExtension(f))
 		   		dirFile.Ext = Path.GetExtension(f).Substring(1);

@@ -102,9 +102,7 @@ class CLog {
 
 	public void Write(string msg) {
 		DateTime moment = DateTime.Now;
-		// The "hh" format is a 12-hour clock with no AM/PM marker, so morning and evening entries
-		// show the same time.
-		string line = moment.ToString("hh:mm:ss") + "\t" + msg;
+		string line = moment.ToString("HH:mm:ss") + "\t" + msg;
 		Line(line);
 	}
 
