@@ -26,4 +26,26 @@ public class LogTests {
 		Assert.StartsWith("13:", lines[1]);
 		Assert.EndsWith("\tentry", lines[1]);
 	}
+
+	[Fact]
+	public void BeginAppendsAndTruncateEmptiesTheLog() {
+		TestApp.Start();
+		string file = Path.Combine(TestApp.NewFolder(), "t.log");
+		File.WriteAllText(file, "old\n");
+		CLog log = new CLog();
+		log.Begin(file, "title");
+		log.Write("entry");
+		string[] lines = File.ReadAllLines(file);
+		Assert.Equal("old", lines[0]);
+		Assert.EndsWith("\ttitle", lines[1]);
+		Assert.Matches("^[0-2][0-9]:[0-5][0-9]:[0-5][0-9]\tentry$", lines[2]);
+
+		TestApp.Answer(null, "Yes");
+		log.Truncate();
+		log.Write("after");
+		log.End();
+		lines = File.ReadAllLines(file);
+		Assert.Single(lines);
+		Assert.EndsWith("\tafter", lines[0]);
+	}
 }

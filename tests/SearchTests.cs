@@ -3,11 +3,11 @@ using System.Windows.Forms;
 using Xunit;
 
 public class SearchTests {
-	public static void Write(string dir, string name, string text) {
+	internal static void Write(string dir, string name, string text) {
 		File.WriteAllText(Path.Combine(dir, name), text);
 	}
 
-	public static DupeLessProject Project(FDL_SEARCH_MODE mode, params string[] dirs) {
+	internal static DupeLessProject Project(FDL_SEARCH_MODE mode, params string[] dirs) {
 		DupeLessProject dp = new DupeLessProject();
 		dp.mode = mode;
 		dp.dirs.AddRange(dirs);
@@ -71,5 +71,20 @@ public class SearchTests {
 		dp.maskIncluded = dp.maksExcluded = "";
 		dl.Search(dp, new ToolStripStatusLabel());
 		Assert.Equal(3, dl.nFiles);
+	}
+
+	[Fact]
+	public void PairsPastTwentyFiveAreCountedNotStored() {
+		TestApp.Start();
+		string a = TestApp.NewFolder(), b = TestApp.NewFolder();
+		for (int i = 0; i < 30; i++) {
+			Write(a, i + ".txt", new string('x', i + 1));
+			Write(b, i + ".txt", new string('x', i + 1));
+		}
+		FindDupeLess dl = new FindDupeLess();
+		TestApp.Answer(null, "Close");
+		dl.Search(Project(FDL_SEARCH_MODE.SM_DEFAULT, a, b), new ToolStripStatusLabel());
+		Assert.Equal(30, dl.nDupes);
+		Assert.Equal(25, dl.found.Length);
 	}
 }
