@@ -744,12 +744,11 @@ class MainForm : Form
 
 	private void ClickExit(object sender, EventArgs args) 
 	{
-		// case of modified profile
+		// case of modified profile: ClosingForm asks once
 		// the class notify a user that the profile was not saved and an user can give an answer
 		// positive --> save profile and then exit
 		// negative --> exit without saving profile
 		// cancel --> ignore message box
-		if( !CheckSaved()) return;
 		
 		// Exit
 		Close();

@@ -99,4 +99,16 @@ public class ProjectTests {
 			s.AddToRecentProjects(p);
 		Assert.Equal(new string[] { "E", "D", "C", "B" }, s.RecentProjects);
 	}
+
+	[Fact]
+	public void ExitAsksOnceThenShowsNagAndKeepsPlace() {
+		TestApp.Start();
+		MainForm f = new MainForm();
+		f.Show();
+		Globals.isSaved = false;
+		TestApp.Answer(null, "No", "Close");
+		TestApp.Click(f, "ClickExit");
+		Assert.False(f.Visible);
+		Assert.Equal(f.Width, Globals.sett.mwWidth);
+	}
 }
