@@ -864,6 +864,7 @@ class MainForm : Form
 			item.SubItems.Add( Globals.IntToString( d1.size));
 			lcres.Items.Add(item);
 		}
+		lcres.EndUpdate();
 		
 		// enable backed, using project settings page
 		UIdisable( false);
@@ -883,7 +884,6 @@ class MainForm : Form
 
                 statusT.Text = res.GetString("done_prefix") + resultMsg;
         }
-		lcres.EndUpdate();
 	}
 
 

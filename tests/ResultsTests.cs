@@ -32,6 +32,29 @@ public class ResultsTests {
 	}
 
 	[Fact]
+	public void RunListsMorePairsThanTheListShows() {
+		string left, right;
+		using (MainForm f = TestApp.RunForm(false, out left, out right)) {
+			for (int i = 0; i < 18; i++) {
+				File.WriteAllText(Path.Combine(left, "f" + i + ".bin"), new string('f', 100 + i));
+				File.WriteAllText(Path.Combine(right, "f" + i + ".bin"), new string('f', 100 + i));
+			}
+			Exception seen = null;
+			System.Threading.ThreadExceptionEventHandler handler = delegate(object sender, System.Threading.ThreadExceptionEventArgs e) { seen = e.Exception; };
+			Application.ThreadException += handler;
+			try {
+				TestApp.Click(f, "ClickRun");
+				Application.DoEvents();
+			}
+			finally {
+				Application.ThreadException -= handler;
+			}
+			Assert.Null(seen);
+			Assert.Equal(20, Results(f).Items.Count);
+		}
+	}
+
+	[Fact]
 	public void DeleteLeftRemovesFilesAndRows() {
 		string left, right;
 		using (MainForm f = TestApp.RunForm(false, out left, out right)) {
