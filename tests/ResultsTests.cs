@@ -36,8 +36,8 @@ public class ResultsTests {
 		string left, right;
 		using (MainForm f = TestApp.RunForm(false, out left, out right)) {
 			for (int i = 0; i < 18; i++) {
-				File.WriteAllText(Path.Combine(left, "f" + i + ".bin"), new string('f', 100 + i));
-				File.WriteAllText(Path.Combine(right, "f" + i + ".bin"), new string('f', 100 + i));
+				SearchTests.Write(left, "f" + i + ".bin", new string('f', 100 + i));
+				SearchTests.Write(right, "f" + i + ".bin", new string('f', 100 + i));
 			}
 			Exception seen = null;
 			System.Threading.ThreadExceptionEventHandler handler = delegate(object sender, System.Threading.ThreadExceptionEventArgs e) { seen = e.Exception; };
