@@ -968,6 +968,11 @@ class MainForm : Form
 			    Globals.log.Write("Drop file: " + ue.Message);
 				count_failes++;
 			}
+			catch (IOException ie)
+			{
+			    Globals.log.Write("Drop file: " + ie.Message);
+				count_failes++;
+			}
 		}
 		
 		// Statistics (files dropped)

@@ -65,6 +65,14 @@ public class ResultsTests {
 			Assert.False(File.Exists(Path.Combine(left, "a.txt")));
 			Assert.True(File.Exists(Path.Combine(right, "a.txt")));
 			Assert.Single(Results(f).Items);
+
+			// A delete that fails is counted and keeps its row
+			Directory.Delete(left, true);
+			File.WriteAllText(left, "no longer a folder");
+			Results(f).Items[0].Selected = true;
+			TestApp.Answer(null, "OK");
+			TestApp.Call(f, "DropFiles", true);
+			Assert.Single(Results(f).Items);
 		}
 	}
 
