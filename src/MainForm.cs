@@ -447,17 +447,23 @@ class MainForm : Form
                 if (fname.Length == 0 || !File.Exists(fname))
                         return;
 
-                // sCurFile is set before deserializing, so it keeps the new path even when loading
-                // fails in the catch below.
-                sCurFile = fname;
                 try
                 {
-                        StreamReader sr = new StreamReader(sCurFile);
+                        StreamReader sr = new StreamReader(fname);
 
                         // Replaces proj completely. The form is then refilled from it.
-                        proj = (DupeLessProject)xmls.Deserialize( sr);
-                        sr.Close();
+                        try
+                        {
+                                proj = (DupeLessProject)xmls.Deserialize( sr);
+                        }
+                        finally
+                        {
+                                sr.Close();
+                        }
 
+                        // sCurFile takes the new path only once it has loaded, so a failed load
+                        // leaves the current project and its file as they were.
+                        sCurFile = fname;
                         LoadProjectToForm();
                         Globals.sett.AddToRecentProjects( sCurFile);
                         Globals.isSaved = true;
@@ -708,10 +714,27 @@ class MainForm : Form
 		// Save project file
 		SaveProjectFromForm();
 
-		// Overwrites sCurFile with the serialized project.
-		StreamWriter sr = new StreamWriter(sCurFile);
-		xmls.Serialize( sr, proj);
-		sr.Close();
+		// Overwrites sCurFile with the serialized project. A failed write is shown and leaves the
+		// project unsaved.
+		try
+		{
+			StreamWriter sr = new StreamWriter(sCurFile);
+			try
+			{
+				xmls.Serialize( sr, proj);
+			}
+			finally
+			{
+				sr.Close();
+			}
+		}
+		catch( Exception e)
+		{
+			Globals.log.Write( e.Message);
+			MessageBox.Show( e.Message, res.GetString("warning"),
+				MessageBoxButtons.OK, MessageBoxIcon.Error);
+			return;
+		}
 
 		Globals.sett.AddToRecentProjects(sCurFile);
 		Globals.isSaved = true;

@@ -79,6 +79,29 @@ public class ProjectTests {
 	}
 
 	[Fact]
+	public void FailedOpenOrSaveLeavesTheProject() {
+		TestApp.Start();
+		string dir = TestApp.NewFolder();
+		string file = Path.Combine(dir, "p.fdl"), bad = Path.Combine(dir, "bad.fdl");
+		File.WriteAllText(bad, "oops");
+		using (MainForm f = new MainForm()) {
+			TestApp.Set(f, "sCurFile", file);
+			TestApp.Answer(null, "OK");
+			TestApp.Call(f, "LoadProject", bad);
+			TestApp.Click(f, "ClickSaveProject");
+			Assert.Equal("oops", File.ReadAllText(bad));
+			Assert.True(File.Exists(file));
+
+			// A disk that is full
+			TestApp.Set(f, "sCurFile", "/dev/full");
+			Globals.isSaved = false;
+			TestApp.Answer(null, "OK");
+			TestApp.Click(f, "ClickSaveProject");
+			Assert.False(Globals.isSaved);
+		}
+	}
+
+	[Fact]
 	public void UnsavedProjectAsksCancelOrNo() {
 		TestApp.Start();
 		using (MainForm f = new MainForm()) {
