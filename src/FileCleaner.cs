@@ -56,15 +56,15 @@ class FoldersList : ListView {
 	}
 
 	private void lfDragEnter(object sender, DragEventArgs args) {
-		// Only Explorer's "FileName" format is accepted. Other drops get no effect, so DragDrop is
-		// not raised for them.
-		if (args.Data.GetDataPresent("FileName")) {
+		// Only the file manager's file-drop format, which carries every dropped path in full, is
+		// accepted. Other drops get no effect, so DragDrop is not raised for them.
+		if (args.Data.GetDataPresent(DataFormats.FileDrop)) {
 			args.Effect = DragDropEffects.Copy;
 		}
 	}
 	
 	private void lfDragDrop(object sender, DragEventArgs args) {
-		string[] path_list = (string[])args.Data.GetData("FileName");
+		string[] path_list = (string[])args.Data.GetData(DataFormats.FileDrop);
 		foreach (string p in path_list) {
 			AddPath(p);
 		}

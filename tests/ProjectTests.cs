@@ -21,12 +21,13 @@ public class ProjectTests {
 			DragEventArgs other = new DragEventArgs(new DataObject(DataFormats.Text, "x"), 0, 0, 0, DragDropEffects.All, DragDropEffects.None);
 			TestApp.Call(lc, "lfDragEnter", lc, other);
 			Assert.Equal(DragDropEffects.None, other.Effect);
-			DragEventArgs drop = new DragEventArgs(new DataObject("FileName", new string[] { "/three" }), 0, 0, 0, DragDropEffects.All, DragDropEffects.None);
+			DragEventArgs drop = new DragEventArgs(new DataObject(DataFormats.FileDrop, new string[] { "/three", "/four" }), 0, 0, 0, DragDropEffects.All, DragDropEffects.None);
 			TestApp.Call(lc, "lfDragEnter", lc, drop);
 			Assert.Equal(DragDropEffects.Copy, drop.Effect);
 			Globals.isSaved = true;
 			TestApp.Call(lc, "lfDragDrop", lc, drop);
 			Assert.Equal("/three", lc.Items[1].Text);
+			Assert.Equal("/four", lc.Items[2].Text);
 			Assert.False(Globals.isSaved);
 		}
 	}
