@@ -1073,34 +1073,47 @@ class MainForm : Form
 				string cont;
 				// false overwrites an existing file of the same name.
 				StreamWriter sw = new StreamWriter(fg.FileName, false);
-
-				// Make header text
-				cont = string.Format("{0}{1}{2}{3}{4}", 
-					"File 1", selector, 
-					"File 2", selector,
-					"Size");
-				sw.WriteLine(cont);
-
-				// Make contents
-				for(int i=0; i<lcres.Items.Count; i++)
+				try
 				{
+					// Make header text
 					cont = string.Format("{0}{1}{2}{3}{4}", 
-						lcres.Items[i].Text, selector,
-						lcres.Items[i].SubItems[1].Text, selector,
-						lcres.Items[i].SubItems[2].Text);
+						"File 1", selector, 
+						"File 2", selector,
+						"Size");
 					sw.WriteLine(cont);
-				}
 
-				// Rows are written from lcres, not from dless.found, so the export holds only what
-				// the list currently shows.
-				if(sw != null) 
-					sw.Close();
+					// Make contents
+					for(int i=0; i<lcres.Items.Count; i++)
+					{
+						cont = string.Format("{0}{1}{2}{3}{4}", 
+							ReportField( lcres.Items[i].Text, selector), selector,
+							ReportField( lcres.Items[i].SubItems[1].Text, selector), selector,
+							ReportField( lcres.Items[i].SubItems[2].Text, selector));
+						sw.WriteLine(cont);
+					}
+				}
+				finally
+				{
+					// Rows are written from lcres, not from dless.found, so the export holds only what
+					// the list currently shows.
+					if(sw != null) 
+						sw.Close();
+				}
 			}
 			catch( IOException e)
 			{
 				MessageBox.Show( e.Message);
 			}
 		}
+	}
+
+
+	// A field that holds the separator or a quote is quoted, its quotes doubled.
+	private static string ReportField( string field, string selector)
+	{
+		if( field.IndexOf( selector) < 0 && field.IndexOf( '"') < 0)
+			return field;
+		return "\"" + field.Replace( "\"", "\"\"") + "\"";
 	}
 
 

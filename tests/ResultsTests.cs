@@ -152,8 +152,8 @@ public class ResultsTests {
 			TestApp.Click(f, "ClickReportExcel");
 		}
 		string[] csv = File.ReadAllLines(Path.Combine(dir, "r.csv"));
-		Assert.Equal(new string[] { "File 1,File 2,Size", Path.Combine(left, "a.txt") + "," + Path.Combine(right, "a.txt") + ",1,500",
-			Path.Combine(left, "b.txt") + "," + Path.Combine(right, "b.txt") + ",2,048" }, csv);
+		Assert.Equal(new string[] { "File 1,File 2,Size", Path.Combine(left, "a.txt") + "," + Path.Combine(right, "a.txt") + ",\"1,500\"",
+			Path.Combine(left, "b.txt") + "," + Path.Combine(right, "b.txt") + ",\"2,048\"" }, csv);
 		string[] xls = File.ReadAllLines(Path.Combine(dir, "r.xls"));
 		Assert.Equal("File 1\tFile 2\tSize", xls[0]);
 		Assert.Equal(Path.Combine(left, "b.txt") + "\t" + Path.Combine(right, "b.txt") + "\t2,048", xls[2]);
