@@ -160,11 +160,14 @@ class CHtml {
 
 	public void End(bool body) {
 		try {
-			if (body)
-				WriteItem("</BODY>\r\n");
-			WriteItem("</HTML>\r\n");
-			if (fd != null)
-				fd.Close();
+			try {
+				if (body)
+					WriteItem("</BODY>\r\n");
+				WriteItem("</HTML>\r\n");
+			} finally {
+				if (fd != null)
+					fd.Close();
+			}
 		} catch (IOException) {
 		}
 	}

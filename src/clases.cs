@@ -214,8 +214,11 @@ class Globals {
 				xmlgen = new XmlSerializer(typeof(Settings));
 
 			stream = new StreamWriter(sCfgFile);
-			xmlgen.Serialize(stream, sett);                     
-			stream.Close();
+			try {
+				xmlgen.Serialize(stream, sett);                     
+			} finally {
+				stream.Close();
+			}
 		} catch (UnauthorizedAccessException ex) {
 			log.Write(ex.Message);
 		} catch (IOException ex) {
@@ -245,8 +248,11 @@ class Globals {
 			xmlgen = new XmlSerializer(typeof(Settings));
 			try {
 				StreamReader stream = new StreamReader(sCfgFile);
-				sett = (Settings)xmlgen.Deserialize(stream);
-				stream.Close();
+				try {
+					sett = (Settings)xmlgen.Deserialize(stream);
+				} finally {
+					stream.Close();
+				}
 			} catch (Exception ex) {
 				log.Write(ex.Message);
 			}
