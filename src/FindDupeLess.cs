@@ -252,8 +252,7 @@ internal class FindDupeLess
 
         if (!CRCinited)
         {
-        	// Only the first 256 entries are filled and used, indexed by one byte.
-        	Crc32Tab = new uint[1024];
+        	Crc32Tab = new uint[256];
         	
 		    for (n = 0; n < 256; n++)
 		    {
@@ -277,7 +276,7 @@ internal class FindDupeLess
 	        Crc = 0xFFFFFFFF;
 	        for (n = 0; n < size; n++)
 	        {
-	            b = (UInt32)mem[n];
+	            b = mem[n];
 	            // Table-driven CRC-32 step: the low byte of the running value XOR the input byte
 	            // picks the table entry.
 	            Crc = Crc32Tab[((byte)Crc ^ b) & 0xFF] ^ ((Crc >> 8) & 0xFFFFFF);
@@ -309,7 +308,6 @@ internal class FindDupeLess
 	            // MB block.
 	            Crc += CRC32(memory, nRead);
 	        }
-	        BinFile.Close();
         }
         catch(IOException e)
         {
