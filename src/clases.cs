@@ -296,11 +296,7 @@ class DirectoryItem {
 	public uint crc32;
 
 	public string FileWithPath() {
-		// This character is never used. Folder must not be empty, or indexing the last character
-		// throws.
-		Char a = Folder[Folder.Length-1];
-		string fp = Path.Combine(Folder, FileName);
-		return fp;
+		return Path.Combine(Folder, FileName);
 	}
 }
 
