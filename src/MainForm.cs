@@ -718,14 +718,14 @@ class MainForm : Form
 		// project unsaved.
 		try
 		{
-			StreamWriter sr = new StreamWriter(sCurFile);
+			StreamWriter sw = new StreamWriter(sCurFile);
 			try
 			{
-				xmls.Serialize( sr, proj);
+				xmls.Serialize( sw, proj);
 			}
 			finally
 			{
-				sr.Close();
+				sw.Close();
 			}
 		}
 		catch( Exception e)
@@ -930,7 +930,6 @@ class MainForm : Form
 
 	private void DropFiles(bool left)
 	{
-		// NOTICE: DROP STATISTICS
 		int i, count = lcres.SelectedIndices.Count;
 		if( count == 0)
 		{
@@ -968,7 +967,7 @@ class MainForm : Form
 
 		// Drop all selected files
 		int count_success = 0;
-		int count_failes = 0;
+		int count_failed = 0;
 		// Walks the selection from last to first. Removing an item shifts the indexes of the items
 		// after it, so going backwards keeps the indexes still to be visited valid.
 		for(i= count-1; i>=0; i--)
@@ -982,24 +981,24 @@ class MainForm : Form
 				
 				// Removes the row only after File.Delete succeeded. A failed delete leaves its row
 				// in place, and that failure is counted below.
-				lcres.Items.RemoveAt( lcres.SelectedIndices[i]);
+				lcres.Items.RemoveAt( idx);
 				
 				count_success++;
 			}
 			catch (UnauthorizedAccessException ue)
 			{
 			    Globals.log.Write("Drop file: " + ue.Message);
-				count_failes++;
+				count_failed++;
 			}
 			catch (IOException ie)
 			{
 			    Globals.log.Write("Drop file: " + ie.Message);
-				count_failes++;
+				count_failed++;
 			}
 		}
 		
 		// Statistics (files dropped)
-		msg = string.Format("{0} files was dropped, {1} operations faild. See log for details", count_success, count_failes);
+		msg = string.Format("{0} files was dropped, {1} operations faild. See log for details", count_success, count_failed);
 		MessageBox.Show( msg, Globals.res.GetString("warning"), 
 			MessageBoxButtons.OK,
 			MessageBoxIcon.Asterisk);
@@ -1082,7 +1081,8 @@ class MainForm : Form
 						"Size");
 					sw.WriteLine(cont);
 
-					// Make contents
+					// Make contents. Rows are written from lcres, not from dless.found, so the export
+					// holds only what the list currently shows.
 					for(int i=0; i<lcres.Items.Count; i++)
 					{
 						cont = string.Format("{0}{1}{2}{3}{4}", 
@@ -1094,10 +1094,7 @@ class MainForm : Form
 				}
 				finally
 				{
-					// Rows are written from lcres, not from dless.found, so the export holds only what
-					// the list currently shows.
-					if(sw != null) 
-						sw.Close();
+					sw.Close();
 				}
 			}
 			catch( IOException e)
@@ -1274,7 +1271,7 @@ class MainForm : Form
 
         ncrc = new RadioButton();
         ncrc.Text = res.GetString("name_size_crc32");
-        ncrc.Top = nmeq.Top + nmeq.Height + PAD_SIZE;;
+        ncrc.Top = nmeq.Top + nmeq.Height + PAD_SIZE;
         ncrc.AutoSize = true;
         ncrc.Left = 10;
         ncrc.Checked = false;
@@ -1283,7 +1280,7 @@ class MainForm : Form
         scrc = new RadioButton();
         scrc.Text = res.GetString("size_crc32");
         // The spacing reuses nmeq's height, which keeps the three options evenly stepped.
-        scrc.Top = ncrc.Top + nmeq.Height + PAD_SIZE;;
+        scrc.Top = ncrc.Top + nmeq.Height + PAD_SIZE;
         scrc.AutoSize = true;
         scrc.Left = 10;
         scrc.Checked = false;
